@@ -1,0 +1,3 @@
+namespace Project_Insert_Data.Repository
+{
+}
