@@ -131,7 +131,6 @@ namespace Project_Insert_Data
                     // of `date` reaches a new calendar day.
                     if (date.Date != stg.Date)
                     {
-                        stg = date;
                         string path = "";
                         // The device list is taken only when the last load returned rows. An empty
                         // list postpones the pass by 20 seconds instead of treating every device
@@ -145,6 +144,7 @@ namespace Project_Insert_Data
                             Thread.Sleep(20000);
                             continue;
                         }
+                        stg = date;
 
                         for (int i = 0; i < listDevice.Count; i++)
                         {

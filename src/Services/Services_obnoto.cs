@@ -578,7 +578,7 @@ namespace Project_Insert_Data.Services
         /// </summary>
         public long sp_get_dataid_last()
         {
-            var result = Rep.ExecuteSqlQuery<long>("sp_get_dataid_last").FirstOrDefault();
+            var result = Rep.ExecuteStoreProceduce<long>("sp_get_dataid_last").FirstOrDefault();
             return result;
         }
 
@@ -594,7 +594,7 @@ namespace Project_Insert_Data.Services
 
         public List<tbldevice> sp_get_all_tbldeviceT()
         {
-            var result = Rep.ExecuteSqlQuery<tbldevice>("sp_get_all_tbldeviceT").ToList();
+            var result = Rep.ExecuteStoreProceduce<tbldevice>("sp_get_all_tbldeviceT").ToList();
             return result;
         }
         public tbltempdatesave sp_get_tbltempdatesave_by_date(DateTime date_)
@@ -638,7 +638,7 @@ namespace Project_Insert_Data.Services
         }
         public long sp_get_last_addressid()
         {
-            var result = Rep.ExecuteSqlQuery<long>("sp_get_last_addressid").FirstOrDefault();
+            var result = Rep.ExecuteStoreProceduce<long>("sp_get_last_addressid").FirstOrDefault();
             return result;
         }
 
@@ -820,7 +820,7 @@ namespace Project_Insert_Data.Services
             List<tblcamera_opt> result = new List<tblcamera_opt>();
             try
             {
-                var result1 = Rep.ExecuteSqlQuery<tblcamera_opt>("sp_get_all_tblcamera_opt");
+                var result1 = Rep.ExecuteStoreProceduce<tblcamera_opt>("sp_get_all_tblcamera_opt");
                 if (result1 != null)
                 {
                     result = result1.ToList();
