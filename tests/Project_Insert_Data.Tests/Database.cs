@@ -1,4 +1,5 @@
 using MySql.Data.MySqlClient;
+using System;
 using System.Configuration;
 using Xunit;
 
@@ -20,6 +21,15 @@ namespace Project_Insert_Data.Tests
         /// </summary>
         public static void Run(string sql, params object[] values)
         {
+            Number(sql, values);
+        }
+
+        /// <summary>
+        /// Runs sql with values bound as @p0, @p1, ... and gives the first column of its first row
+        /// as a number (0 when there is none).
+        /// </summary>
+        public static long Number(string sql, params object[] values)
+        {
             using (MySqlConnection connection = new MySqlConnection(ConnectionString))
             {
                 connection.Open();
@@ -28,7 +38,7 @@ namespace Project_Insert_Data.Tests
                 {
                     command.Parameters.AddWithValue("@p" + i, values[i]);
                 }
-                command.ExecuteNonQuery();
+                return Convert.ToInt64(command.ExecuteScalar());
             }
         }
     }
