@@ -121,15 +121,15 @@ namespace Project_Insert_Data
         static void process_Delete_File(object obj)
         {           
             DateTime date = DateTime.Now;
-            DateTime stg = date.AddDays(-1);
+            DateTime lastPassDate = date.AddDays(-1);
             while (true)
             {
                 try
                 {
-                    // `stg` starts one day behind `date`, so the first pass runs at once. After
-                    // that `stg` equals `date`, and a pass runs again only once the hourly refresh
-                    // of `date` reaches a new calendar day.
-                    if (date.Date != stg.Date)
+                    // `lastPassDate` starts one day behind `date`, so the first pass runs at
+                    // once. After that `lastPassDate` equals `date`, and a pass runs again only
+                    // once the hourly refresh of `date` reaches a new calendar day.
+                    if (date.Date != lastPassDate.Date)
                     {
                         string path = "";
                         // The device list is taken only when the last load returned rows. An empty
@@ -144,7 +144,7 @@ namespace Project_Insert_Data
                             Thread.Sleep(20000);
                             continue;
                         }
-                        stg = date;
+                        lastPassDate = date;
 
                         for (int i = 0; i < listDevice.Count; i++)
                         {
@@ -156,11 +156,11 @@ namespace Project_Insert_Data
                             // Each device keeps `storage` days, counting today. For example,
                             // storage 3 gives -2, so the kept names are today, today-2 and
                             // today-1. With storage 1 or less, only today's folder is kept.
-                            int timeStongage = (listDevice[i].storage - 1) * -1;
-                            while (timeStongage < 0)
+                            int dayOffset = (listDevice[i].storage - 1) * -1;
+                            while (dayOffset < 0)
                             {
-                                listDate.Add(DateTime.Now.AddDays(timeStongage).ToString("yyyyMMdd"));
-                                timeStongage++;
+                                listDate.Add(DateTime.Now.AddDays(dayOffset).ToString("yyyyMMdd"));
+                                dayOffset++;
                             }
                             Console.WriteLine(i + "/" + listDevice.Count.ToString() + " Process delete imei: " + listDevice[i].Imei);
                             path = AppDomain.CurrentDomain.BaseDirectory;
