@@ -105,9 +105,8 @@ namespace Project_Insert_Data
                 Console.WriteLine("Convert successfull");
                 System.Threading.Thread.Sleep(2000);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string sss = ex.Message;
             }
             finally
             {
@@ -360,7 +359,6 @@ namespace Project_Insert_Data
         static void ProcessFile(object filename_)
         {          
             FileInfo fileInfo = (FileInfo)filename_;
-            string filePull = fileInfo.FullName;
             string filename = fileInfo.FullName;
             try
             {
@@ -384,9 +382,8 @@ namespace Project_Insert_Data
                 }
                 Thread.Sleep(2000);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string sss = ex.Message;
             }
             finally
             {

@@ -47,7 +47,7 @@ namespace Project_Insert_Data.Services
             {
                 // The whole multi-statement batch goes out in one command, and the placeholders
                 // inside it must line up with sqlParams by name.
-                var result = Rep.Db.ExecuteSqlCommand(query, sqlParams.Cast<object>().ToArray());
+                var result = Rep.Db.ExecuteSqlCommand(query, sqlParams.ToArray());
                 return (result >= 1);
             }
             catch
