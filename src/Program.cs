@@ -44,6 +44,17 @@ namespace Project_Insert_Data
                 {                   
                     getDevice();
                     System.Console.WriteLine("Load device");
+                    // Same rule as the worker threads: an empty list means no load has succeeded
+                    // yet, so the purge waits and retries instead of deleting every device folder.
+                    if (listDevice_temp.Count > 0)
+                    {
+                        listDevice = listDevice_temp;
+                    }
+                    else
+                    {
+                        Thread.Sleep(20000);
+                        continue;
+                    }
 
                     string path = AppDomain.CurrentDomain.BaseDirectory;
                     DirectoryInfo directory = new DirectoryInfo(path);
@@ -126,7 +137,7 @@ namespace Project_Insert_Data
                 try
                 {
                     // `lastPassDate` starts one day behind `date`, so the first pass runs at
-                    // once. After that `lastPassDate` equals `date`, and a pass runs again only
+                    // once. After a pass `lastPassDate` equals `date`, and a pass runs again only
                     // once the hourly refresh of `date` reaches a new calendar day.
                     if (date.Date != lastPassDate.Date)
                     {
@@ -143,7 +154,6 @@ namespace Project_Insert_Data
                             Thread.Sleep(20000);
                             continue;
                         }
-                        lastPassDate = date;
 
                         for (int i = 0; i < listDevice.Count; i++)
                         {
@@ -204,6 +214,9 @@ namespace Project_Insert_Data
                                 }
                             }
                         }
+                        // Set only once the pass has finished, so a pass that throws is retried
+                        // after the wait in the catch block.
+                        lastPassDate = date;
                     }
                     else
                     {
@@ -349,7 +362,7 @@ namespace Project_Insert_Data
                     Console.WriteLine("process_Convert_File_1: " + ex.Message);
                     Thread.Sleep(20000);
                 }
-                catch (NullReferenceException ex)
+                catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
                     Thread.Sleep(20000);
@@ -367,9 +380,10 @@ namespace Project_Insert_Data
                 // processed in `finally`.
                 if (File.Exists(fileInfo.FullName))
                 {
-                    // The output goes in the same folder with .avi replaced by .mp4. Output files
-                    // no longer match "*.avi", so later passes do not queue them again.
-                    string outputFileName = fileInfo.DirectoryName + "\\" + fileInfo.Name.Replace(".avi", ".mp4");
+                    // The output goes in the same folder with the extension changed to .mp4, in
+                    // any case of ".avi". Output files no longer match "*.avi", so later passes do
+                    // not queue them again.
+                    string outputFileName = fileInfo.DirectoryName + "\\" + Path.ChangeExtension(fileInfo.Name, ".mp4");
 
                     FFMpegConverter ffMpeg = new FFMpegConverter();
                     ffMpeg.ConvertMedia(filename, outputFileName, "mp4");
@@ -382,8 +396,9 @@ namespace Project_Insert_Data
                 }
                 Thread.Sleep(2000);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine("ProcessFile " + fileInfo.Name + ": " + ex.Message);
             }
             finally
             {

@@ -66,6 +66,20 @@ namespace Project_Insert_Data.Tests
         }
 
         [Fact]
+        public void Purge_KeepsEveryFolderWhileNoDeviceListHasLoaded()
+        {
+            string dir = NewCopy("351001", 3);
+            string config = Path.Combine(dir, "Project_Insert_Data.exe.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("port=3306", "port=1"));
+            Directory.CreateDirectory(Path.Combine(dir, "351001"));
+            Stopwatch loaded = new Stopwatch();
+
+            RunUntil(dir, output => { if (output.Contains("Load device")) loaded.Start(); return loaded.ElapsedMilliseconds > 2000; });
+
+            Assert.True(Directory.Exists(Path.Combine(dir, "351001")));
+        }
+
+        [Fact]
         public void Convert_TurnsTodaysAviIntoMp4_AndKeepsAFileThatIsNoVideo()
         {
             string dir = NewCopy("351002", 3);
