@@ -38,22 +38,15 @@ namespace Project_Insert_Data.Services
         }
 
         /// <summary>
-        /// Reports true when at least one row was affected. Any exception is swallowed and reported
-        /// as false, so callers cannot tell a failed statement from one that changed no rows.
+        /// Reports true when at least one row was affected. A failed statement throws its
+        /// MySqlException to the caller, which reports the failure.
         /// </summary>
         private bool ExecuteSqlQuery_Params(string query, List<MySqlParameter> sqlParams)
         {
-            try
-            {
-                // The whole multi-statement batch goes out in one command, and the placeholders
-                // inside it must line up with sqlParams by name.
-                var result = Rep.Db.ExecuteSqlCommand(query, sqlParams.ToArray());
-                return (result >= 1);
-            }
-            catch
-            {
-                return false;
-            }
+            // The whole multi-statement batch goes out in one command, and the placeholders
+            // inside it must line up with sqlParams by name.
+            var result = Rep.Db.ExecuteSqlCommand(query, sqlParams.ToArray());
+            return (result >= 1);
         }
 
         /// <summary>
@@ -74,7 +67,7 @@ namespace Project_Insert_Data.Services
             // enumeration order, so the order of insertion here fixes their position in the call.
             s1["_username"] = userName;
             s1["_pass"] = passWord;
-            var result = Rep.ExecuteStoreProceduce<UserRole>("sp_Login", s1).FirstOrDefault();
+            var result = Rep.ExecuteStoreProceduce<UserRole>("sp_Login", s1)?.FirstOrDefault();
             return result;
         }
 
@@ -136,7 +129,7 @@ namespace Project_Insert_Data.Services
         /// <summary>
         /// Rows with a positive InfoID are updated in place and all other rows are inserted. Each
         /// group is collected into its own batch with its own parameter list, and the inserts run
-        /// before the updates.
+        /// before the updates. A failed batch throws its MySqlException to the caller.
         /// </summary>
         public void process_tblinfo_(List<tbldeviceinformation> listinfo)
         {
@@ -230,8 +223,8 @@ namespace Project_Insert_Data.Services
 
                 }
 
-                // A new repository opens a new connection, and the previous repository is never
-                // disposed here.
+                // A new repository opens a new connection, after the previous one is closed.
+                closeConnect();
                 Rep = new Repository_obnoto(connectionString_);
                 if (queryInsert.Length> 0)
                 {
@@ -275,10 +268,18 @@ namespace Project_Insert_Data.Services
                 queryTemp += ");";
                 query += queryTemp;
             }
+            closeConnect();
             Rep = new Repository_obnoto(connectionString_);
             if (query.Length > 0)
             {
-                errFlag = ExecuteSqlQuery_Params(query, sqlParams);
+                try
+                {
+                    errFlag = ExecuteSqlQuery_Params(query, sqlParams);
+                }
+                catch (MySqlException)
+                {
+                    Console.WriteLine("Device ID null");
+                }
             }
             
             return errFlag;
@@ -287,8 +288,8 @@ namespace Project_Insert_Data.Services
 
         /// <summary>
         /// A flag_query of 1 adds the row to the multi-row INSERT, a flag of 2 adds an UPDATE keyed
-        /// by DataID, and any other flag is ignored. It returns true even when the executed batches
-        /// fail, because ExecuteSqlQuery_Params does not throw.
+        /// by DataID, and any other flag is ignored. It returns false when a batch fails, and the
+        /// updates are then not sent.
         /// </summary>
         public bool insert_tbldata(List<tbldata> listdata)
         {
@@ -347,11 +348,11 @@ namespace Project_Insert_Data.Services
                     }
                 }
                
+                closeConnect();
                 Rep = new Repository_obnoto(connectionString_);
-                // This length is always positive because of the fixed INSERT prefix. With no
-                // flag-1 rows the INSERT is still sent with an empty VALUES list, and the failure
-                // is swallowed.
-                if (query.Length > 0)
+                // The INSERT is sent only when there are flag-1 rows, since an empty VALUES list
+                // would fail and stop the updates.
+                if (insertParams.Count > 0)
                 {
                     query = query.Trim();
                     char[] carray;
@@ -448,7 +449,7 @@ namespace Project_Insert_Data.Services
                     query += AddParam(sqlParams, listdata[i].tm);
                     query += ")";
                     // A comma goes only between tuples. An empty list leaves "VALUES" with nothing
-                    // after it, and the failure is swallowed.
+                    // after it, so the insert fails and false is returned.
                     if (i < listdata.Count - 1)
                     {
                         query += ",";
@@ -471,11 +472,12 @@ namespace Project_Insert_Data.Services
 
         /// <summary>
         /// Inserts one statement per inner list, and a failing list does not stop the lists after
-        /// it. The shared connection is closed at the end, so Rep cannot run further commands until
-        /// it is replaced.
+        /// it, but makes the result false. The shared connection is closed at the end, so Rep cannot
+        /// run further commands until it is replaced.
         /// </summary>
         public bool insert_tbltestdata_list(List<List<tbldata>> listdata_final)
         {
+            bool stored = true;
             foreach (var item in listdata_final)
             {
                 try
@@ -504,6 +506,7 @@ namespace Project_Insert_Data.Services
                 catch (MySqlException e)
                 {
                     Console.WriteLine("Device ID null");
+                    stored = false;
                 }
                 catch (NullReferenceException e)
                 {
@@ -511,12 +514,13 @@ namespace Project_Insert_Data.Services
                 }
             }
             closeConnect();
-            return true;
+            return stored;
         }
 
 
         public bool insert_tbldata_list(List<List<tbldata>> listdata_final)
         {
+            bool stored = true;
             foreach (var item in listdata_final)
             {
                 try
@@ -559,13 +563,14 @@ namespace Project_Insert_Data.Services
                 catch (MySqlException e)
                 {
                     Console.WriteLine("Device ID null");
+                    stored = false;
                 }
                 catch (NullReferenceException e)
                 {
                     Console.WriteLine("System.NullReferenceException");
                 }
             }
-            return true;
+            return stored;
         }
 
         public ConnectionState checkConnect()
@@ -673,7 +678,7 @@ namespace Project_Insert_Data.Services
         /// <summary>
         /// Renumbers DataID upward from the last stored id, or from 10000 when that lookup returns
         /// 0. For example, with a last id of 500 and three rows, the new ids are 501, 502 and 503.
-        /// It always returns true.
+        /// It returns false when the insert fails.
         /// </summary>
         public bool insert_tbldata_list_resetID(List<GpsData> listdata)
         {
@@ -691,6 +696,8 @@ namespace Project_Insert_Data.Services
                 query += "VALUES";
                 foreach (var item in listdata)
                 {
+                    int rowStart = query.Length;
+                    int paramStart = sqlParams.Count;
                     try
                     {
                         // DataID is incremented before anything in the row can fail, so a row that
@@ -718,21 +725,22 @@ namespace Project_Insert_Data.Services
                         query += AddParam(sqlParams, item.DeviceID) + ",";
                         query += AddParam(sqlParams, item.Imei) + ",";
                         query += (item.Cooler.HasValue) ? (item.Cooler.Value.ToString()) : ("0");
-                        // If a row throws partway through, its partial text stays in the query,
-                        // and the whole statement then fails at execution.
                         query += "),";
 
                     }
                     catch
                     {
-                        
+                        // A row that throws partway through is taken out again with its
+                        // parameters, so the other rows of the batch are still inserted.
+                        query = query.Remove(rowStart);
+                        sqlParams.RemoveRange(paramStart, sqlParams.Count - paramStart);
                     }
                 }
                 query = query.Trim();
                 char[] carray;
                 carray = query.ToCharArray();
                 // An empty list leaves the text ending in "VALUES", so no comma is trimmed and the
-                // insert fails quietly.
+                // insert fails, which makes the result false.
                 if (carray[carray.Length - 1].Equals(','))
                 {
                     query = query.Remove(query.Length - 1, 1);
@@ -743,6 +751,7 @@ namespace Project_Insert_Data.Services
             catch (MySqlException e)
             {
                 Console.WriteLine("Device ID null");
+                return false;
             }
             catch (NullReferenceException e)
             {
@@ -762,6 +771,8 @@ namespace Project_Insert_Data.Services
                 query += "VALUES";
                 foreach (var item in listdata)
                 {
+                    int rowStart = query.Length;
+                    int paramStart = sqlParams.Count;
                     try
                     {
                         DataID = DataID + 1;
@@ -790,7 +801,8 @@ namespace Project_Insert_Data.Services
                     }
                     catch
                     {
-
+                        query = query.Remove(rowStart);
+                        sqlParams.RemoveRange(paramStart, sqlParams.Count - paramStart);
                     }
                 }
                 query = query.Trim();
@@ -806,6 +818,7 @@ namespace Project_Insert_Data.Services
             catch (MySqlException e)
             {
                 Console.WriteLine("Device ID null");
+                return false;
             }
             catch (NullReferenceException e)
             {

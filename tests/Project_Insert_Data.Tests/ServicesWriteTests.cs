@@ -63,6 +63,13 @@ namespace Project_Insert_Data.Tests
                 new tbldriverExt { Imei = "351001", NameDriver = "B", DayCreateLicense = day, DayExpiredLicense = day.AddYears(5) }
             }));
             Assert.False(service.sp_add_driver(new List<tbldriverExt>()));
+            // Each call closes the connection it replaces, so repeated calls hold no more.
+            long connections = Database.Number("SELECT COUNT(*) FROM information_schema.PROCESSLIST");
+            for (int i = 0; i < 10; i++)
+            {
+                service.sp_add_driver(new List<tbldriverExt>());
+            }
+            Assert.True(Database.Number("SELECT COUNT(*) FROM information_schema.PROCESSLIST") <= connections + 1);
 
             Assert.Equal(2, Database.Number("SELECT COUNT(*) FROM tbldriver WHERE DayExpiredLicense = '2031-01-01'"));
         }
@@ -75,6 +82,8 @@ namespace Project_Insert_Data.Tests
             Services_obnoto service = new Services_obnoto(Database.ConnectionString);
 
             Assert.True(service.insert_tbldata(new List<tbldata> { Row("100", 1), Row("50", 2) }));
+            Assert.True(service.insert_tbldata(new List<tbldata> { Row("50", 2) }));
+            Assert.False(service.insert_tbldata(new List<tbldata> { Row("100", 1) }));
             service.insert_tbldata_list(new List<List<tbldata>> { new List<tbldata> { Row("101", 1), Row("102", 1) }, new List<tbldata> { Row("103", 1) } });
             Assert.Equal(1, service.add_data_v2CoolerTDate(Row(null, 1)));
 
@@ -104,6 +113,8 @@ namespace Project_Insert_Data.Tests
             Database.Run("INSERT INTO tbldata (DataID, DeviceID, TheDriver, DateSave) VALUES (1, 3, 'D1', '2026-01-01'), (2, 3, 'D1', '2026-01-02')");
             Services_obnoto service = new Services_obnoto(Database.ConnectionString);
             List<GpsData> rows = service.sp_get4000records_tbldata(0);
+            // A row without a driver cannot be written, and is left out of each copy alone.
+            rows.Add(new GpsData());
 
             service.insert_tbldata_list_resetID(rows);
             service.insert_tbldata_list_resetID_lostData(rows);
